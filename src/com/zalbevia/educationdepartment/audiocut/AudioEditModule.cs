@@ -325,7 +325,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             //保存至本地
             string savePath =PathManager.SavePath_Dir + "/" + clip.name + ".wav";
             AudioUtils.SaveWav(savePath, clip);
-            loadToContext("file://" + savePath);
+            loadToContext(savePath);
 
         }
         /// <summary>
