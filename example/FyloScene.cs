@@ -192,7 +192,9 @@ namespace Fylo.Example
             UnityHost.SetField(timeline, "time_text", texts);
             UnityHost.SetField(timeline, "playTimeDisplay", Make("PlayTime", timeline.transform).AddComponent<Text>());
             UnityHost.SetField(timeline, "songitem_prefab", BuildSongItem());
-            UnityHost.SetField(timeline, "waitImg", Make("Wait", timeline.transform));
+            var wait = Make("Wait", timeline.transform);
+            wait.SetActive(false);
+            UnityHost.SetField(timeline, "waitImg", wait);
             UnityHost.SetField(timeline, "Guide_Text", guide);
             UnityHost.SetField(timeline, "playBtn", timelinePlay);
             UnityHost.SetField(timeline, "PlayBtn", timelinePlay);

@@ -35,6 +35,7 @@ namespace Fylo.Tests
             Load(Audio.Wav("song.wav", 10, 5));
             Drag("StartLine", 720);
             Drag("EndLine", 960);
+            Scene.Frames(1);
         }
 
         static void Drag(string line, float x)

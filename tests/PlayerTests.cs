@@ -16,7 +16,7 @@ namespace Fylo.Tests
     {
         const int Drones = 3, FrameCount = 60;
 
-        static byte[] Frame(string func, string param)
+        public static byte[] Frame(string func, string param)
         {
             byte[] json = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { func, param }));
             return new byte[] { 0xfe }.Concat(BitConverter.GetBytes(json.Length)).Concat(json).ToArray();

@@ -81,7 +81,8 @@ namespace com.zalbevia.educationdepartment.audiocut
             if (RectTransformUtility.ScreenPointToWorldPointInRectangle(timelinerect, eventData.position, eventData.pressEventCamera, out mouseWorldPos))
             {
                 Vector3 temp = this.rectTransform.transform.position;
-                temp.x = mouseWorldPos.x + m_offset.x;
+                // The clamp below works on the item's left edge; the pivot is at its centre.
+                temp.x = mouseWorldPos.x + m_offset.x - PositionTransUtils.WorldRect(this.rectTransform).width / 2;
               
                 Vector3 temp2 = temp;
                 //左界超出
@@ -102,6 +103,7 @@ namespace com.zalbevia.educationdepartment.audiocut
                         temp.x = timelinerect.position.x + PositionTransUtils.WorldRect(timelinerect).width / 2 - PositionTransUtils.WorldRect(this.rectTransform).width;
                     }
                 }
+                temp.x += PositionTransUtils.WorldRect(this.rectTransform).width / 2;
                 this.transform.position = temp;
 
 
