@@ -16,6 +16,9 @@ namespace Fylo.Tests
         public static readonly string Dir = Path.Combine(Path.GetTempPath(), "fylo-tests-" + Guid.NewGuid().ToString("N"));
         public static readonly List<string> Log = new List<string>();
         public static readonly FyloScene Objects;
+        /// <summary>The system-setup button's label right after the start, in the saved language.</summary>
+        public static readonly string StartLabel;
+        public static readonly bool SetupShownAtStart;
 
         static Scene()
         {
@@ -28,6 +31,8 @@ namespace Fylo.Tests
             Application.logMessageReceived += (text, stack, type) => { lock (Log) Log.Add(text); };
             Objects = new FyloScene();
             UnityHost.Frame(1 / 60f);
+            StartLabel = Find<UnityEngine.UI.Text>("MenuPanel/SystemSetupButton/Text").text;
+            SetupShownAtStart = Find<Transform>("SystemSetupPanel").gameObject.activeSelf;
         }
 
         public static T Find<T>(string path) { return Objects.Find<T>(path); }
