@@ -20,7 +20,7 @@ namespace Fylo.Tests
         static Text Label(string path) { return Scene.Find<Text>(Module + "/" + path); }
 
         /// <summary>Opens the audio panel and loads a 10 s song, loud for its first 5 s; the lines at 0 and 10 s.</summary>
-        public static void Load(string path)
+        internal static void Load(string path)
         {
             Scene.Find<Button>("PanelManager/FyloPlayerPanel/AudioEditButton").onClick.Invoke();
             Label("SongName").text = "";
@@ -30,12 +30,21 @@ namespace Fylo.Tests
         }
 
         /// <summary>Cuts 2 s to 5 s: the wave spans x 560..1360, 80 units a second.</summary>
-        public static void Cut()
+        internal static void Cut()
         {
             Load(Audio.Wav("song.wav", 10, 5));
             Drag("StartLine", 720);
             Drag("EndLine", 960);
             Scene.Frames(1);
+        }
+
+        /// <summary>Saves the cut and gives the saved file's length in seconds.</summary>
+        static double SaveCut()
+        {
+            int id = Editor.audioCutId;
+            Editor.SaveSongCutAudioFile();
+            Assert.True(Scene.Until(() => Editor.audioCutId == id + 1));
+            return Audio.Seconds(Scene.Dir + "/audio/audio-cut/" + id + ".wav");
         }
 
         static void Drag(string line, float x)
@@ -105,10 +114,7 @@ namespace Fylo.Tests
             Assert.Equal("remote.wav", Label("SongName").text);
             Assert.True(File.Exists(Application.dataPath + "/remote.wav"));
 
-            int id = Editor.audioCutId;
-            Editor.SaveSongCutAudioFile();
-            Assert.True(Scene.Until(() => Editor.audioCutId == id + 1));
-            Assert.Equal(10, Audio.Seconds(Scene.Dir + "/audio/audio-cut/" + id + ".wav"), 1);
+            Assert.Equal(10, SaveCut(), 1);
         }
 
         [Fact]
@@ -181,10 +187,7 @@ namespace Fylo.Tests
         public void SaveWritesJustTheCut()
         {
             Cut();
-            int id = Editor.audioCutId;
-            Editor.SaveSongCutAudioFile();
-            Assert.True(Scene.Until(() => Editor.audioCutId == id + 1));
-            Assert.Equal(3, Audio.Seconds(Scene.Dir + "/audio/audio-cut/" + id + ".wav"), 2);
+            Assert.Equal(3, SaveCut(), 2);
         }
 
         [Fact]

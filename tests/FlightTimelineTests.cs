@@ -133,9 +133,9 @@ namespace Fylo.Tests
             string merged = Scene.Dir + "/audio/audio-cut/combine-file.wav";
             float[] samples = new float[16000 * 10];
             using (var reader = new WaveFileReader(merged)) Assert.Equal(samples.Length, reader.ToSampleProvider().Read(samples, 0, samples.Length));
-            Assert.True(samples.Skip(16000).Take(32000).Any(s => s != 0));
+            Assert.Contains(samples.Skip(16000).Take(32000), s => s != 0);
             Assert.True(samples.Skip(16000 * 3).Take(32000).All(s => s == 0));
-            Assert.True(samples.Skip(16000 * 5).Take(48000).Any(s => s != 0));
+            Assert.Contains(samples.Skip(16000 * 5).Take(48000), s => s != 0);
             Assert.Equal("00:10", Scene.Find<Text>(Panel + "/Time2").text);
 
             var line = Scene.Find<RectTransform>(Panel + "/DisplayLine");

@@ -29,7 +29,7 @@ namespace Fylo.Tests
             return JsonConvert.SerializeObject(new { x = axis((i, k) => i + 0.01f * k), y = axis((i, k) => 0.05f * k), z = axis((i, k) => 2f * i) });
         }
 
-        public static void LoadDance()
+        internal static void LoadDance()
         {
             Scene.Objects.Canvas.GetComponentInChildren<PanelManager>().SwitchPanel("FyloPlayer");
             FyloPlayer.Instance.LoadDancestep(Dance());
