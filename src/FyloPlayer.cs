@@ -29,6 +29,7 @@ public class FyloPlayer : BasePanel
     [SerializeField] private GameObject dronePrefab;
     private string dancestepJson;
     private float playTime;
+    private int loadFrame;
 
     void Awake()
     {
@@ -56,7 +57,9 @@ public class FyloPlayer : BasePanel
         frame = 0;
         playTime = 0;
         selected = 0;
-        load = true;
+        // 先置false，下一整帧过后在Update里再置true，PositionListHandler才会把每次加载都当作新加载
+        load = false;
+        loadFrame = Time.frameCount;
         MoveDrones();
     }
 
@@ -72,7 +75,11 @@ public class FyloPlayer : BasePanel
     {
         if (!load)
         {
-            return;
+            if (dancestepJson == null || Time.frameCount <= loadFrame + 1)
+            {
+                return;
+            }
+            load = true;
         }
         playTime += Time.deltaTime;
         // 播放到最后一帧后停在最后一帧

@@ -103,6 +103,20 @@ namespace Fylo.Tests
             rows.Find("1/Text").GetComponent<Button>().onClick.Invoke();
             Assert.False(FyloPlayer.sphereList[1].transform.Find("Sphere").gameObject.activeSelf);
             Assert.Equal("3[0]", list.TotalText.text);
+
+            // A second dance from the controller, with more drones: a fresh list, one row per drone.
+            Func<float, float[][]> axis = a => Enumerable.Range(0, 6).Select(i => new[] { a + i, a + i }).ToArray();
+            using (var client = new TcpClient("127.0.0.1", 1702))
+            {
+                client.GetStream().Write(Frame("LoadDancestep", JsonConvert.SerializeObject(new { x = axis(1), y = axis(0), z = axis(3) })));
+                Assert.True(Scene.Until(() => rows.childCount == 6));
+            }
+            Scene.Frames(1, 0);
+            Assert.Equal("  5   600   500   800", rows.Find("5/Text").GetComponent<TMP_Text>().text);
+            rows.Find("5/Text").GetComponent<Button>().onClick.Invoke();
+            Assert.True(FyloPlayer.sphereList[5].transform.Find("Sphere").gameObject.activeSelf);
+            Assert.Equal("6[1]", list.TotalText.text);
+            Assert.False(Scene.Logged("NullReferenceException"));
         }
     }
 }
