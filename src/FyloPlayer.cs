@@ -29,7 +29,7 @@ public class FyloPlayer : BasePanel
     [SerializeField] private GameObject dronePrefab;
     private string dancestepJson;
     private float playTime;
-    private int loadFrame;
+    private int updatesSinceLoad;
 
     void Awake()
     {
@@ -57,9 +57,9 @@ public class FyloPlayer : BasePanel
         frame = 0;
         playTime = 0;
         selected = 0;
-        // 先置false，下一整帧过后在Update里再置true，PositionListHandler才会把每次加载都当作新加载
+        // 先置false，本面板的Update过两帧后再置true，PositionListHandler才会把每次加载都当作新加载
         load = false;
-        loadFrame = Time.frameCount;
+        updatesSinceLoad = 0;
         MoveDrones();
     }
 
@@ -75,7 +75,7 @@ public class FyloPlayer : BasePanel
     {
         if (!load)
         {
-            if (dancestepJson == null || Time.frameCount <= loadFrame + 1)
+            if (dancestepJson == null || ++updatesSinceLoad < 2)
             {
                 return;
             }

@@ -197,10 +197,12 @@ namespace Fylo.Tests
         [Fact]
         public void TheNextSceneArrowRestartsTheDanceInThePlayer()
         {
+            Scene.Objects.Canvas.GetComponentInChildren<PanelManager>().SwitchPanel("FyloPlayer");
+            Scene.Frames(3);
             using (var client = new TcpClient("127.0.0.1", 1702))
             {
                 client.GetStream().Write(PlayerTests.Frame("LoadDancestep", PlayerTests.Dance()));
-                Assert.True(Scene.Until(() => MessageHandler.sendEnd && FyloPlayer.load));
+                Assert.True(Scene.Until(() => !FyloPlayer.load) && Scene.Until(() => MessageHandler.sendEnd && FyloPlayer.load));
             }
             Scene.Frames(20);
             Scene.Find<Button>("PanelManager/FyloPlayerPanel/AudioEditButton").onClick.Invoke();
