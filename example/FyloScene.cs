@@ -105,7 +105,8 @@ namespace Fylo.Example
             UnityHost.SetField(player, "dronePrefab", drone);
 
             var scrollPanel = Make("ScrollPanel", player.transform, 1700, 540, 400, 800);
-            var list = Add<PositionListHandler>(scrollPanel);
+            // On PanelManager, which stays active, so the list sees every load while it is switched off or the player is hidden.
+            var list = Add<PositionListHandler>(panels.gameObject);
             list.scrollRect = (RectTransform)Make("ScrollRect", scrollPanel.transform, 1700, 540, 400, 700).transform;
             list.PosScrollList = Make("Content", list.scrollRect);
             list.Handle = Make("Handle", list.scrollRect);

@@ -87,9 +87,9 @@ namespace Fylo.Tests
         public void PositionListShowsCentimetresAndSelectsDrones()
         {
             LoadDance();
-            var list = Scene.Find<PositionListHandler>("PanelManager/FyloPlayerPanel/ScrollPanel");
+            var list = Scene.Find<PositionListHandler>("PanelManager");
             list.PositionStatusToggle.isOn = true;
-            Scene.Frames(2, 0);
+            Scene.Frames(3, 0);
             var rows = list.PosScrollList.transform;
             Assert.Equal(Drones, rows.childCount);
             Assert.Equal("  2   200     0   400", rows.Find("2/Text").GetComponent<TMP_Text>().text);
@@ -105,17 +105,28 @@ namespace Fylo.Tests
             Assert.Equal("3[0]", list.TotalText.text);
 
             // A second dance from the controller, with more drones: a fresh list, one row per drone.
-            Func<float, float[][]> axis = a => Enumerable.Range(0, 6).Select(i => new[] { a + i, a + i }).ToArray();
+            Func<int, float, float[][]> axis = (n, a) => Enumerable.Range(0, n).Select(i => new[] { a + i, a + i }).ToArray();
+            Func<int, byte[]> dance = n => Frame("LoadDancestep", JsonConvert.SerializeObject(new { x = axis(n, 1), y = axis(n, 0), z = axis(n, 3) }));
             using (var client = new TcpClient("127.0.0.1", 1702))
             {
-                client.GetStream().Write(Frame("LoadDancestep", JsonConvert.SerializeObject(new { x = axis(1), y = axis(0), z = axis(3) })));
+                client.GetStream().Write(dance(6));
                 Assert.True(Scene.Until(() => rows.childCount == 6));
+                Scene.Frames(1, 0);
+                Assert.Equal("  5   600   500   800", rows.Find("5/Text").GetComponent<TMP_Text>().text);
+                rows.Find("5/Text").GetComponent<Button>().onClick.Invoke();
+                Assert.True(FyloPlayer.sphereList[5].transform.Find("Sphere").gameObject.activeSelf);
+                Assert.Equal("6[1]", list.TotalText.text);
+
+                // Loaded while the list is switched off: switching it on shows the new dance.
+                list.PositionStatusToggle.isOn = false;
+                client.GetStream().Write(dance(8));
+                Assert.True(Scene.Until(() => FyloPlayer.totals == 8));
+                Scene.Frames(3, 0);
+                list.PositionStatusToggle.isOn = true;
+                Scene.Frames(1, 0);
             }
-            Scene.Frames(1, 0);
-            Assert.Equal("  5   600   500   800", rows.Find("5/Text").GetComponent<TMP_Text>().text);
-            rows.Find("5/Text").GetComponent<Button>().onClick.Invoke();
-            Assert.True(FyloPlayer.sphereList[5].transform.Find("Sphere").gameObject.activeSelf);
-            Assert.Equal("6[1]", list.TotalText.text);
+            Assert.Equal(8, rows.childCount);
+            Assert.Equal("  7   800   700  1000", rows.Find("7/Text").GetComponent<TMP_Text>().text);
             Assert.False(Scene.Logged("NullReferenceException"));
         }
     }
