@@ -22,8 +22,9 @@ namespace Fylo.Example
                 last = now;
                 Thread.Sleep(Math.Max(0, (int)((last + 1 / 60.0 - clock.Elapsed.TotalSeconds) * 1000)));
             }
-            // MessageHandler's decoder thread never ends, so the process is ended here.
-            Environment.Exit(0);
+            // Leaving play mode destroys the scene: MessageHandler stops its decoder thread and Server closes the port.
+            UnityEngine.Object.Destroy(GameObject.Find("MessageHandler"));
+            UnityHost.Frame(0);
         }
     }
 }

@@ -48,6 +48,7 @@ public class MessageHandler : MonoBehaviour
     private static Queue<string> jsonQueue = new Queue<string>();
     private static object jsonLock = new object();
     public static bool sendEnd = false;
+    private volatile bool decoding = true;
 
     private void Awake()
     {
@@ -59,6 +60,11 @@ public class MessageHandler : MonoBehaviour
     {
         Thread thread = new Thread(new ThreadStart(MessageDecodeThread));
         thread.Start();
+    }
+
+    private void OnDestroy()
+    {
+        decoding = false;
     }
 
     // Update is called once per frame
@@ -88,7 +94,7 @@ public class MessageHandler : MonoBehaviour
     void MessageDecodeThread()
     {
         Debug.Log("Message begin decode");
-        while (true)
+        while (decoding)
         {
             if (MsgQueue.Count > 0)
             {

@@ -36,23 +36,29 @@ public class Server : MonoBehaviour
         tcpClient.Client.ReceiveBufferSize = recvBuf.Length;
         tcpClient.Client.ReceiveTimeout = 1000;
         Debug.Log("client:" + tcpClient.Client.RemoteEndPoint);
-        tcpClient.Client.BeginReceive(recvBuf, 0, recvBuf.Length, SocketFlags.None, AsyncReceive, tcpClient.Client);
+        // Each client's receives go with its own socket and buffer, so a second client neither
+        // takes over the first one's receives nor overwrites its bytes.
+        byte[] clientBuf = new byte[recvBuf.Length];
+        tcpClient.Client.BeginReceive(clientBuf, 0, clientBuf.Length, SocketFlags.None, AsyncReceive, (tcpClient.Client, clientBuf));
         tcpListener.BeginAcceptTcpClient(AsyncAccept, null);
     }
 
     void AsyncReceive(System.IAsyncResult ar)
     {
-        int recvLen = (ar.AsyncState as Socket).EndReceive(ar);
+        var (socket, clientBuf) = ((Socket, byte[]))ar.AsyncState;
+        int recvLen = socket.EndReceive(ar);
         if (recvLen > 0)
         {
             lock (MessageHandler.MsgLock)
             {
                 for (int i = 0; i < recvLen; ++i)
                 {
-                    MessageHandler.MsgQueue.Enqueue(recvBuf[i]);
+                    MessageHandler.MsgQueue.Enqueue(clientBuf[i]);
                 }
             }
-            tcpClient.Client.BeginReceive(recvBuf, 0, recvBuf.Length, SocketFlags.None, AsyncReceive, tcpClient.Client);
+            socket.BeginReceive(clientBuf, 0, clientBuf.Length, SocketFlags.None, AsyncReceive, ar.AsyncState);
         }
+        else
+            socket.Close();
     }
 }

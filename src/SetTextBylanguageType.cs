@@ -34,6 +34,10 @@ public class SetTextByLanguageType : MonoBehaviour
             LanguageManager.Instance.ChangeLangeuageEvent += GetLanguageText;
         }
     }
+    void OnDestroy()
+    {
+        LanguageManager.Instance.ChangeLangeuageEvent -= GetLanguageText;
+    }
     /// <summary>
     /// Obtaining multi-language text
     /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -20,11 +21,12 @@ namespace Fylo.Tests
         static Text Label(string path) { return Scene.Find<Text>(Module + "/" + path); }
 
         /// <summary>Opens the audio panel and loads a 10 s song, loud for its first 5 s; the lines at 0 and 10 s.</summary>
-        internal static void Load(string path)
+        internal static void Load(string path, Action loading = null)
         {
             Scene.Find<Button>("PanelManager/FyloPlayerPanel/AudioEditButton").onClick.Invoke();
             Label("SongName").text = "";
             Editor.loadToContext(path);
+            loading?.Invoke();
             Assert.True(Scene.Until(() => Label("SongName").text != ""));
             Scene.Find<Button>(Module + "/AudioButtons/EditButton").onClick.Invoke();
         }
@@ -71,6 +73,16 @@ namespace Fylo.Tests
 
             Editor.loadToContext("");
             Assert.Equal("song.wav", Label("SongName").text);
+
+            // A file that is missing, or not audio, keeps the loaded song.
+            File.WriteAllText(Scene.Dir + "/text.wav", "not audio");
+            foreach (var path in new[] { Scene.Dir + "/missing.wav", Scene.Dir + "/text.wav" })
+            {
+                Editor.loadToContext(path);
+                Assert.True(Scene.Until(() => !Scene.Find<Transform>(Module + "/Loading").gameObject.activeSelf));
+                Assert.Equal("00:10", Label("TotalTime").text);
+                Assert.Equal(800, Scene.Find<RawImage>(Module + "/Wave").texture.width);
+            }
         }
 
         [DllImport("libc", SetLastError = true)]
@@ -103,13 +115,17 @@ namespace Fylo.Tests
             int port = 17020;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
+            bool served = false;
             Task.Run(async () =>
             {
                 var context = await listener.GetContextAsync();
+                await Task.Delay(500);
+                served = true;
                 await context.Response.OutputStream.WriteAsync(song);
                 context.Response.Close();
             });
-            Load("http://127.0.0.1:" + port + "/remote.wav");
+            // The frames go on while the song downloads.
+            Load("http://127.0.0.1:" + port + "/remote.wav", () => Assert.False(served));
             listener.Stop();
             Assert.Equal("remote.wav", Label("SongName").text);
             Assert.True(File.Exists(Application.dataPath + "/remote.wav"));
@@ -148,6 +164,15 @@ namespace Fylo.Tests
             Drag("EndLine", 700);
             Assert.Equal(2, Tool.getStartTime(10), 3);
             Assert.Equal(5, Tool.getEndTime(10), 3);
+
+            // Set while hidden, a line shows at its new time.
+            Tool.HideLines();
+            Scene.Find<StartLineCuterOperation>(Module + "/AudioCutToolModule/StartLine").setStartLineTime(3, 10);
+            Scene.Find<EndLineCuterOperation>(Module + "/AudioCutToolModule/EndLine").setEndLineTime(4, 10);
+            Tool.startLineImg.gameObject.SetActive(true);
+            Tool.endLineImg.gameObject.SetActive(true);
+            Assert.Equal(3, Tool.getStartTime(10), 3);
+            Assert.Equal(4, Tool.getEndTime(10), 3);
         }
 
         [Fact]
@@ -188,6 +213,14 @@ namespace Fylo.Tests
         {
             Cut();
             Assert.Equal(3, SaveCut(), 2);
+
+            // Once the song is gone a save fails: it is logged, the loading image goes and the id stays.
+            File.Delete(Scene.Dir + "/song.wav");
+            int id = Editor.audioCutId;
+            Editor.SaveSongCutAudioFile();
+            Assert.True(Scene.Until(() => !Scene.Find<Transform>(Module + "/Loading").gameObject.activeSelf));
+            Assert.True(Scene.Logged("Could not find file '" + Scene.Dir + "/song.wav'"));
+            Assert.Equal(id, Editor.audioCutId);
         }
 
         [Fact]

@@ -48,6 +48,17 @@ namespace Fylo.Tests
             return Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Last();
         }
 
+        /// <summary>True while this process holds the file open.</summary>
+        static bool Open(string path)
+        {
+            foreach (var fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                try { if (new FileInfo(fd).LinkTarget == Path.GetFullPath(path)) return true; }
+                catch (IOException) { }
+            }
+            return false;
+        }
+
         static void Play()
         {
             Button("PlayButton").onClick.Invoke();
@@ -128,14 +139,15 @@ namespace Fylo.Tests
         {
             Ready();
             Place(400);
-            Place(1200);
+            Place(1280);
             Play();
+            Assert.DoesNotContain(Items, i => Open(i.song_fliePath));
             string merged = Scene.Dir + "/audio/audio-cut/combine-file.wav";
             float[] samples = new float[16000 * 10];
             using (var reader = new WaveFileReader(merged)) Assert.Equal(samples.Length, reader.ToSampleProvider().Read(samples, 0, samples.Length));
             Assert.Contains(samples.Skip(16000).Take(32000), s => s != 0);
-            Assert.True(samples.Skip(16000 * 3).Take(32000).All(s => s == 0));
-            Assert.Contains(samples.Skip(16000 * 5).Take(48000), s => s != 0);
+            Assert.True(samples.Skip(16000 * 3).Take(40000).All(s => s == 0));
+            Assert.Contains(samples.Skip(88000).Take(8000), s => s != 0);
             Assert.Equal("00:10", Scene.Find<Text>(Panel + "/Time2").text);
 
             var line = Scene.Find<RectTransform>(Panel + "/DisplayLine");
@@ -143,12 +155,18 @@ namespace Fylo.Tests
             Assert.True(line.anchoredPosition.x > 300);
             Button("PlayButton").onClick.Invoke();
             Assert.False(AudioManager.AudioSource.isPlaying);
+            float paused = AudioManager.AudioSource.time;
+            Play();
+            Assert.InRange(AudioManager.AudioSource.time, paused, paused + 0.1f);
+            Button("PlayButton").onClick.Invoke();
 
             var trigger = line.GetComponent<EventTrigger>();
             trigger.OnBeginDrag(Audio.At(960, 300));
             trigger.OnDrag(Audio.At(960, 300));
             trigger.OnEndDrag(Audio.At(960, 300));
             Assert.Equal(5, AudioManager.AudioSource.time, 2);
+            Play();
+            Assert.InRange(AudioManager.AudioSource.time, 5, 5.1f);
         }
 
         [Fact]
@@ -158,6 +176,7 @@ namespace Fylo.Tests
             AudioManager.IfUseMp3 = true;
             Place(400);
             Play();
+            Assert.DoesNotContain(Items, i => Open(i.song_fliePath));
             Assert.True(File.Exists(Scene.Dir + "/audio/audio-cut/combine-file.mp3"));
             Assert.Equal(10, AudioManager.AudioSource.clip.length, 0);
         }
@@ -178,6 +197,25 @@ namespace Fylo.Tests
             var other = LastDialog();
             other.CancelButton.onClick.Invoke();
             Assert.Equal(DialogManager.CANCEL, other.Result());
+        }
+
+        [Fact]
+        public void AMergeThatCannotReadACutSavesNothingAndShowsNoSuccess()
+        {
+            foreach (bool mp3 in new[] { false, true })
+            {
+                Ready();
+                AudioManager.IfUseMp3 = mp3;
+                Place(400);
+                Place(1200);
+                File.Delete(Items[1].song_fliePath);
+                int dialogs = Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Length;
+                Button("SaveButton").onClick.Invoke();
+                Assert.True(Scene.Until(() => !Scene.Find<Transform>(Panel + "/Wait").gameObject.activeSelf));
+                Scene.Frames(2);
+                Assert.True(Scene.Logged("Could not find file '" + Path.GetFullPath(Items[1].song_fliePath) + "'"));
+                Assert.Equal(dialogs, Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Length);
+            }
         }
 
         [Fact]

@@ -39,8 +39,16 @@ namespace Fylo.Tests
         [Fact]
         public void CommandsOverTcpLoadTheDanceAndSetTheTimeline()
         {
+            // A handler that came and went leaves no decoder behind to take bytes off the queue.
+            var gone = new GameObject("Gone").AddComponent<MessageHandler>();
+            Scene.Frames(1);
+            UnityEngine.Object.Destroy(gone.gameObject);
+            Scene.Frames(1);
             using (var client = new TcpClient("127.0.0.1", 1702))
+            using (var second = new TcpClient("127.0.0.1", 1702))
             {
+                // A second controller connected meanwhile takes nothing from the first.
+                Thread.Sleep(100);
                 var stream = client.GetStream();
                 stream.Write(new byte[] { 0xfe, 0, 0, 0, 0 });
                 byte[] load = Frame("LoadDancestep", Dance());

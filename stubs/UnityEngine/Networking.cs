@@ -66,7 +66,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         internal readonly string url;
         volatile bool done;
@@ -77,11 +77,6 @@ namespace UnityEngine.Networking
         {
             this.url = url;
             downloadHandler = handler;
-        }
-
-        public static UnityWebRequest Get(string url)
-        {
-            return new UnityWebRequest(url, new DownloadHandler());
         }
 
         public DownloadHandler downloadHandler { get; }
@@ -103,6 +98,8 @@ namespace UnityEngine.Networking
             });
             return new UnityWebRequestAsyncOperation(this);
         }
+
+        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -129,8 +126,6 @@ namespace UnityEngine.Networking
         }
 
         public byte[] data { get { return done ? bytes : null; } }
-        public string text { get { return Download.Text(data); } }
-        public bool isDone { get { return done; } }
     }
 
     public class DownloadHandlerAudioClip : DownloadHandler
@@ -197,7 +192,7 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         volatile bool done;
         byte[] bytes;
@@ -217,5 +212,6 @@ namespace UnityEngine
         public string error { get { return done ? failure : null; } }
         public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
+        public void Dispose() { }
     }
 }

@@ -19,7 +19,7 @@ namespace MelviLix.WebGL
 		/// </summary>
 		public IEnumerator ReadCoroutine(Action callback)
         {
-            WWW www_readFile = new WWW(PartPath);
+            using WWW www_readFile = new WWW(PartPath);
             yield return www_readFile;
             // On failure ReadResult keeps its previous value, which is null on the first read.
             if (www_readFile.error == null)

@@ -294,7 +294,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             // then loaded through this same method.
             if(path.StartsWith("https://") || path.StartsWith("http://"))
             {
-                HTTPCopyToLocal(path);
+                StartCoroutine(HTTPCopyToLocal(path));
                 return;
             }
 
@@ -307,23 +307,21 @@ namespace com.zalbevia.educationdepartment.audiocut
         /// 网络上音频文件拷贝至本地
         /// </summary>
         /// <param name="path"></param>
-        private void HTTPCopyToLocal(string path)
+        private IEnumerator HTTPCopyToLocal(string path)
         {
-            UnityWebRequest request = UnityWebRequest.Get(path);
-            request.SendWebRequest();
-            // Spins on the main thread until the request finishes, so the UI freezes for the whole
-            // download.
-            do { } while (!request.isDone);
+            using UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(path, path.Contains(".wav") ? AudioType.WAV : AudioType.MPEG);
+            // Yields until the request finishes, so the frames go on during the download.
+            yield return request.SendWebRequest();
             if (request.isHttpError)
             {
                 Debug.LogError("Https地址有误");
-                return;
+                yield break;
             }
             AudioClip clip = DownloadHandlerAudioClip.GetContent(request);
-            if (!clip) return;
+            if (!clip) yield break;
 
             //保存至本地
-            string savePath =PathManager.SavePath_Dir + "/" + clip.name + ".wav";
+            string savePath =PathManager.SavePath_Dir + "/" + Path.GetFileNameWithoutExtension(path) + ".wav";
             AudioUtils.SaveWav(savePath, clip);
             loadToContext(savePath);
 
@@ -347,12 +345,14 @@ namespace com.zalbevia.educationdepartment.audiocut
             }
             // The type check is a substring test on the path, so any path containing ".wav" is
             // loaded as WAV and everything else is loaded as MPEG.
-            UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(loadPath, path.Contains(".wav") ? AudioType.WAV : AudioType.MPEG);
+            using UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(loadPath, path.Contains(".wav") ? AudioType.WAV : AudioType.MPEG);
             yield return request.SendWebRequest();
 
-            if (request.isDone)
+            // A missing or undecodable file leaves the loaded clip as it was.
+            AudioClip clip = string.IsNullOrEmpty(request.error) ? DownloadHandlerAudioClip.GetContent(request) : null;
+            if (clip != null)
             {
-                current_clip = DownloadHandlerAudioClip.GetContent(request);
+                current_clip = clip;
                 OnLoadedCutSongClip();
             }
             Text_SongName.text = Path.GetFileName(path);
@@ -523,9 +523,18 @@ namespace com.zalbevia.educationdepartment.audiocut
         /// <summary>
         /// 保存文件至指定文件夹中
         /// </summary>
-        public void SaveSongCutAudioFile()
+        public async void SaveSongCutAudioFile()
         {
-            saveToAudioFilePerform();
+            try
+            {
+                await saveToAudioFilePerform();
+            }
+            catch (Exception e)
+            {
+                // A failed save is logged and hides the loading image; audioCutId stays as it was.
+                Debug.LogException(e);
+                loadingImg.SetActive(false);
+            }
         }
 
         /// <summary>
@@ -546,7 +555,8 @@ namespace com.zalbevia.educationdepartment.audiocut
 
                 // Skips to the cut start and then takes the cut length. For example, a start of 2
                 // s and an end of 7 s writes 5 s of audio.
-                var clip = new OffsetSampleProvider(new AudioFileReader(current_audio_file_name)){
+                using var reader = new AudioFileReader(current_audio_file_name);
+                var clip = new OffsetSampleProvider(reader){
                     SkipOver = TimeSpan.FromSeconds(cutStartTime),
                     Take = TimeSpan.FromSeconds(cutEndTime - cutStartTime)
                 };

@@ -88,6 +88,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             // SetSongItem is given the rect before the reset.
             m_rt.position = originalPoint;
             m_rt.sizeDelta = originalSiceDelta;
+            m_isSongCutItem = false;
         }
 
 

@@ -33,12 +33,12 @@ namespace com.zalbevia.educationdepartment.audiocut
 
         public void setEndLineTime(float endTime, float totalTime)
         {
-            if (!gameObject.activeSelf) return;
             Vector2 adjustPosition = self.rectTransform.anchoredPosition;
             // Maps a time to a pixel position. For example, a 400 px wave, an end of 30 s and a
             // total of 120 s give x = 100.
             adjustPosition.x = toolModule.audioWaveImg.rectTransform.rect.width * endTime / totalTime;
             self.rectTransform.anchoredPosition = adjustPosition;
+            if (!gameObject.activeSelf) return;
 
             select_time_display.text = string.Format("{0:D2}:{1:D2}", (int)(endTime / 60), (int)(endTime % 60));
         }

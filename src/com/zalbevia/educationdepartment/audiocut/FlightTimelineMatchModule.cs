@@ -133,9 +133,9 @@ namespace com.zalbevia.educationdepartment.audiocut
 
         /**************音频合成器-播放器部分**************/
         //点击播放
-        public void OnPlayClick()
+        public async void OnPlayClick()
         {
-            OnPlayClickTask();
+            await OnPlayClickTask();
         }
 
         /// <summary>
@@ -168,12 +168,12 @@ namespace com.zalbevia.educationdepartment.audiocut
             {
                 audioType = AudioType.WAV;
             }
-            UnityWebRequest webRequest = UnityWebRequestMultimedia.GetAudioClip("file://" + fileName, audioType);
+            using UnityWebRequest webRequest = UnityWebRequestMultimedia.GetAudioClip("file://" + fileName, audioType);
             waitImg.SetActive(true);
             yield return webRequest.SendWebRequest();
-            if (webRequest.downloadHandler.isDone)
+            AudioClip clip = string.IsNullOrEmpty(webRequest.error) ? DownloadHandlerAudioClip.GetContent(webRequest) : null;
+            if (clip != null)
             {
-                AudioClip clip = DownloadHandlerAudioClip.GetContent(webRequest);
                 AudioManager.Instance.SetFlightSongClip(clip);
                 // The merged clip's real length replaces the flight time, so labels and
                 // position-to-time mapping follow the track.
@@ -190,11 +190,13 @@ namespace com.zalbevia.educationdepartment.audiocut
             else
             {
                 Debug.Log("读取出错");
+                waitImg.SetActive(false);
             }
         }
 
         public void OnPauseClick()
         {
+            flight_display_time = AudioManager.AudioSource.time;
             AudioManager.Instance.PauseFlightSong();
         }
 
@@ -203,8 +205,8 @@ namespace com.zalbevia.educationdepartment.audiocut
             if(isSongCutChange)
             {
                 // Merging first also sets isSave to false, which lets SaveCombineAudio copy the
-                // new file.
-                await CombineAudioFilePerform(true);
+                // new file; a merge that failed saves nothing.
+                if (!await CombineAudioFilePerform(true)) return;
             }
             SaveCombineAudio();//保存音频
         }
@@ -224,6 +226,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             Guide_Text.gameObject.SetActive(true);
             isCombineSongChange = false;
             isSongCutChange = false;
+            flight_display_time = 0;
             DeleteBtn.interactable = false;
             PlayBtn.interactable = false;
             SaveBtn.interactable = false;
@@ -300,6 +303,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             RectTransform rt = displaylineImg.rectTransform;
             // Releasing the line seeks playback to the time it now marks.
             float displayerTime = GetDisplayerTime(rt.anchoredPosition.x);
+            flight_display_time = displayerTime;
             AudioManager.Instance.PlayFlightSong(displayerTime, false);
         }
         internal void SetSongItem(RectTransform m_rt)
@@ -439,9 +443,9 @@ namespace com.zalbevia.educationdepartment.audiocut
 
         /// <summary>
         /// Merging runs on a worker thread while the wait icon shows. It sorts songCutItemList in
-        /// place by StartTime.
+        /// place by StartTime. False when the merge failed.
         /// </summary>
-        private async Task CombineAudioFilePerform(bool isShow = false)
+        private async Task<bool> CombineAudioFilePerform(bool isShow = false)
         {
             string filePath = PathManager.SavePath_CombineAudio;
             string tempDir = Path.GetDirectoryName(filePath);
@@ -450,17 +454,19 @@ namespace com.zalbevia.educationdepartment.audiocut
                 Directory.CreateDirectory(tempDir);
             }
             waitImg.SetActive(true);
-            await Task.Run(() => {
+            bool combined = await Task.Run(() => {
                 if (AudioManager.IfUseMp3)
                 {
-                    CombineMp3(songCutItemList, filePath, flight_total_time);
+                    return CombineMp3(songCutItemList, filePath, flight_total_time);
                 }
                 else
                 {
-                    CombineWav(songCutItemList, filePath, flight_total_time);
+                    return CombineWav(songCutItemList, filePath, flight_total_time);
                 }
             });
             waitImg.SetActive(false);
+            // The combiner has logged why it failed; nothing is shown, marked or loaded.
+            if (!combined) return false;
 
             if (isShow)
             {
@@ -469,23 +475,26 @@ namespace com.zalbevia.educationdepartment.audiocut
             // Marks the merged file as not yet copied to the final path.
             isSave = false;
             StartCoroutine(LoadCombineAudioFile(true));
+            return true;
         }
 
-        private void CombineWav(List<SongCutItem> songlist, string outputfullName, float totalTime)//写出某个列表的歌曲到outputfullName
+        private bool CombineWav(List<SongCutItem> songlist, string outputfullName, float totalTime)//写出某个列表的歌曲到outputfullName
         {
             if (songlist == null || songlist.Count == 0)
             {
                 Debug.Log("songlist为空");
-                return;
+                return false;
             }
 
-            // The output format comes from the first item before sorting. Every cut file must
-            // share it, because raw PCM bytes are appended without resampling.
-            WaveStream sampleProvider = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songlist[0].song_fliePath));
-
-            int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
+            WaveStream sampleProvider = null;
             try
             {
+                // The output format comes from the first item before sorting. Every cut file must
+                // share it, because raw PCM bytes are appended without resampling.
+                sampleProvider = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songlist[0].song_fliePath));
+
+                int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
+                int blockAlign = sampleProvider.WaveFormat.BlockAlign;
                 using (WaveFileWriter waveFileWriter = new WaveFileWriter(outputfullName, sampleProvider.WaveFormat))
                 {
                     songlist.Sort();
@@ -495,15 +504,16 @@ namespace com.zalbevia.educationdepartment.audiocut
                         //静音
                         if(nowTime < songCut.StartTime)
                         {
-                            // Gaps are rounded up to whole seconds of zero bytes, e.g. 2.3 s at
-                            // 176400 B/s writes 529200 bytes.
-                            byte[] buffer = new byte[(int)Math.Ceiling(songCut.StartTime - nowTime) * averageBytesPerSecond];
+                            // Gaps are rounded to whole sample frames of zero bytes, e.g. 2.3 s at
+                            // 176400 B/s writes 405720 bytes, so each clip starts where it was placed.
+                            byte[] buffer = new byte[(int)Math.Round((songCut.StartTime - nowTime) * averageBytesPerSecond / blockAlign) * blockAlign];
                             waveFileWriter.Write(buffer, 0, buffer.Length);
                         }
                         // Resets to the clip start even if the previous clip ended later.
                         nowTime = songCut.StartTime;
 
                         //歌曲
+                        sampleProvider.Dispose();
                         sampleProvider = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
                         byte[] buffer2 = new byte[sampleProvider.Length];
                         sampleProvider.Position = 0;//对流当前位置赋值
@@ -522,7 +532,7 @@ namespace com.zalbevia.educationdepartment.audiocut
                     // shorter remainder is dropped.
                     if(totalTime - nowTime > 1)
                     {
-                        byte[] buffer = new byte[(int)Math.Ceiling(totalTime - nowTime) * averageBytesPerSecond];
+                        byte[] buffer = new byte[(int)Math.Round((totalTime - nowTime) * averageBytesPerSecond / blockAlign) * blockAlign];
                         waveFileWriter.Write(buffer, 0, buffer.Length);
                         nowTime = totalTime;
                     }
@@ -533,27 +543,35 @@ namespace com.zalbevia.educationdepartment.audiocut
                     isSongCutChange = false;
                     Debug.Log(string.Format("保存音乐成功：{0} ", outputfullName));
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
+                return false;
+            }
+            finally
+            {
+                sampleProvider?.Dispose();
             }
         }
 
-        private void CombineMp3(List<SongCutItem> songlist, string outputfullName,float totalTime)//写出某个列表的歌曲到outputfullName
+        private bool CombineMp3(List<SongCutItem> songlist, string outputfullName,float totalTime)//写出某个列表的歌曲到outputfullName
         {
             if (songlist == null || songlist.Count == 0)
             {
                 Debug.Log("songlist为空");
-                return;
+                return false;
             }
 
-            // The encoder input format is read from the first item's file unconverted, while each
-            // clip is converted to PCM before writing.
-            WaveFileReader sampleProvider = new WaveFileReader(songlist[0].song_fliePath);
-            int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
+            WaveFileReader sampleProvider = null;
             try
             {
+                // The encoder input format is read from the first item's file unconverted, while each
+                // clip is converted to PCM before writing.
+                sampleProvider = new WaveFileReader(songlist[0].song_fliePath);
+                int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
+                int blockAlign = sampleProvider.WaveFormat.BlockAlign;
                 using (var writer = new LameMP3FileWriter(outputfullName, sampleProvider.WaveFormat, LAMEPreset.ABR_128))
                 {
                     songlist.Sort();
@@ -564,13 +582,13 @@ namespace com.zalbevia.educationdepartment.audiocut
                         //静音
                         if (nowTime < songCut.StartTime)
                         {
-                            byte[] buffer = new byte[(int)Math.Ceiling(songCut.StartTime - nowTime) * averageBytesPerSecond];
+                            byte[] buffer = new byte[(int)Math.Round((songCut.StartTime - nowTime) * averageBytesPerSecond / blockAlign) * blockAlign];
                             writer.Write(buffer, 0, buffer.Length);
                         }
                         nowTime = songCut.StartTime;
 
                         //歌曲
-                        var pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
+                        using var pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
                         byte[] buffer2 = new byte[pcmStream.Length];
                         pcmStream.Position = 0;//对流当前位置赋值
                         pcmStream.Read(buffer2, 0, buffer2.Length);
@@ -584,7 +602,7 @@ namespace com.zalbevia.educationdepartment.audiocut
 
                     if (totalTime - nowTime > 1)
                     {
-                        byte[] buffer = new byte[(int)Math.Ceiling(totalTime - nowTime) * averageBytesPerSecond];
+                        byte[] buffer = new byte[(int)Math.Round((totalTime - nowTime) * averageBytesPerSecond / blockAlign) * blockAlign];
                         writer.Write(buffer, 0, buffer.Length);
                         nowTime = totalTime;
                     }
@@ -593,10 +611,16 @@ namespace com.zalbevia.educationdepartment.audiocut
                 isCombineSongChange = true;
                 isSongCutChange = false;
                 Debug.Log(string.Format("生成音乐成功：{0} ", outputfullName));
+                return true;
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
+                return false;
+            }
+            finally
+            {
+                sampleProvider?.Dispose();
             }
         }
 

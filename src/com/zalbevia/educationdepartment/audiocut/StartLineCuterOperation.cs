@@ -49,14 +49,14 @@ namespace com.zalbevia.educationdepartment.audiocut
 
         public void setStartLineTime(float startTime, float totalTime)
         {
-            // An inactive marker is skipped; OnEnable refreshes the text when it is shown.
-            if (!gameObject.activeSelf) { return; }
-
             //输入时间 求与宽度
             Vector2 vector2 = self.rectTransform.anchoredPosition;
             // E.g. a 30 s start of 120 s on an 800-wide waveform puts the marker at x 200.
             vector2.x = toolModule.audioWaveImg.rectTransform.rect.width * startTime/totalTime;
             self.rectTransform.anchoredPosition = vector2;
+
+            // An inactive marker only moves; OnEnable refreshes the text when it is shown.
+            if (!gameObject.activeSelf) { return; }
 
             select_time_display.text = string.Format("{0:D2}:{1:D2}", (int)startTime / 60, (int)startTime % 60);
         }
