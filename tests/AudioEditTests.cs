@@ -19,6 +19,7 @@ namespace Fylo.Tests
         static AudioEditModule Editor { get { return AudioEditModule.Instance; } }
         static AudioCutToolModule Tool { get { return Scene.Find<AudioCutToolModule>(Module + "/AudioCutToolModule"); } }
         static Text Label(string path) { return Scene.Find<Text>(Module + "/" + path); }
+        static bool Loading { get { return Scene.Find<Transform>(Module + "/Loading").gameObject.activeSelf; } }
 
         /// <summary>Opens the audio panel and loads a 10 s song, loud for its first 5 s; the lines at 0 and 10 s.</summary>
         internal static void Load(string path, Action loading = null)
@@ -79,7 +80,7 @@ namespace Fylo.Tests
             foreach (var path in new[] { Scene.Dir + "/missing.wav", Scene.Dir + "/text.wav" })
             {
                 Editor.loadToContext(path);
-                Assert.True(Scene.Until(() => !Scene.Find<Transform>(Module + "/Loading").gameObject.activeSelf));
+                Assert.True(Scene.Until(() => !Loading));
                 Assert.Equal("00:10", Label("TotalTime").text);
                 Assert.Equal(800, Scene.Find<RawImage>(Module + "/Wave").texture.width);
             }
@@ -218,7 +219,7 @@ namespace Fylo.Tests
             File.Delete(Scene.Dir + "/song.wav");
             int id = Editor.audioCutId;
             Editor.SaveSongCutAudioFile();
-            Assert.True(Scene.Until(() => !Scene.Find<Transform>(Module + "/Loading").gameObject.activeSelf));
+            Assert.True(Scene.Until(() => !Loading));
             Assert.True(Scene.Logged("Could not find file '" + Scene.Dir + "/song.wav'"));
             Assert.Equal(id, Editor.audioCutId);
         }

@@ -43,9 +43,14 @@ namespace Fylo.Tests
             return true;
         }
 
+        static DialogManager[] Dialogs()
+        {
+            return Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>();
+        }
+
         static DialogManager LastDialog()
         {
-            return Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Last();
+            return Dialogs().Last();
         }
 
         /// <summary>True while this process holds the file open.</summary>
@@ -209,12 +214,12 @@ namespace Fylo.Tests
                 Place(400);
                 Place(1200);
                 File.Delete(Items[1].song_fliePath);
-                int dialogs = Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Length;
+                int dialogs = Dialogs().Length;
                 Button("SaveButton").onClick.Invoke();
                 Assert.True(Scene.Until(() => !Scene.Find<Transform>(Panel + "/Wait").gameObject.activeSelf));
                 Scene.Frames(2);
                 Assert.True(Scene.Logged("Could not find file '" + Path.GetFullPath(Items[1].song_fliePath) + "'"));
-                Assert.Equal(dialogs, Scene.Find<Transform>("MessageWindow").GetComponentsInChildren<DialogManager>().Length);
+                Assert.Equal(dialogs, Dialogs().Length);
             }
         }
 

@@ -116,16 +116,13 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler
     {
-        byte[] bytes;
-        volatile bool done;
-
+        /// <summary>Set before the request reports done; null until then.</summary>
         internal void Complete(byte[] data)
         {
-            bytes = data;
-            done = true;
+            this.data = data;
         }
 
-        public byte[] data { get { return done ? bytes : null; } }
+        public byte[] data { get; private set; }
     }
 
     public class DownloadHandlerAudioClip : DownloadHandler
