@@ -53,8 +53,8 @@ namespace com.zalbevia.educationdepartment.audiocut
         {
             PointerEventData draggedEvent = eventData as PointerEventData;
 
-            // While this flag is set, drag movement is ignored.
-            if (FlightTimelineMatchModule.Instance.isSetFlightTime)
+            // While no flight time is set, drag movement is ignored.
+            if (FlightTimelineMatchModule.Instance.isFlightTimeUnset)
             {
                 Debug.Log("未设置时长");
                 return;

@@ -90,7 +90,7 @@ namespace com.zalbevia.educationdepartment.audiocut
         /// True while no positive flight time is set; SetSongItem refuses to place clips in that
         /// state.
         /// </summary>
-        public bool isSetFlightTime { get { return flight_total_time <= 0; } }
+        public bool isFlightTimeUnset { get { return flight_total_time <= 0; } }
 
 
         private void Awake()
@@ -310,7 +310,7 @@ namespace com.zalbevia.educationdepartment.audiocut
         {
             // A clip needs a positive flight time, or its width and start time would divide by
             // zero.
-            if (isSetFlightTime) return;
+            if (isFlightTimeUnset) return;
             var texture2D = UIUtils.TextureToTexture2D(m_rt.GetComponent<RawImage>().texture);
 
             SongCutItem item = GetSongItem(texture2D, AudioEditModule.Instance.GetCutSongTime());
