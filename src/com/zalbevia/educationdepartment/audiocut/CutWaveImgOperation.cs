@@ -116,22 +116,22 @@ namespace com.zalbevia.educationdepartment.audiocut
                 // only the pointer's x.
                 Vector3 globalPostion = timeline_rt.transform.position;
                 globalPostion.x = globalMousePos.x;
-                Vector2 rightPoint;
                 Vector2 leftPoint;
+                Vector2 rightPoint;
 
-                rightPoint = globalPostion;
-                rightPoint.x =  rightPoint.x - m_rt.WorldRect().width / 2;
+                leftPoint = globalPostion;
+                leftPoint.x =  leftPoint.x - m_rt.WorldRect().width / 2;
                 // If the left half would stick out past the timeline, the image is clamped flush
                 // to the timeline's left edge. The right edge is checked the same way below.
-                if (!RectTransformUtility.RectangleContainsScreenPoint(timeline_rt, rightPoint))
+                if (!RectTransformUtility.RectangleContainsScreenPoint(timeline_rt, leftPoint))
                 {
                     globalPostion.x = timeline_rt.position.x - timeline_rt.WorldRect().width / 2 + m_rt.WorldRect().width / 2;
                 }
                 else
                 {
-                    leftPoint = globalPostion;
-                    leftPoint.x = leftPoint.x + m_rt.WorldRect().width / 2;
-                    if (!RectTransformUtility.RectangleContainsScreenPoint(timeline_rt, leftPoint))
+                    rightPoint = globalPostion;
+                    rightPoint.x = rightPoint.x + m_rt.WorldRect().width / 2;
+                    if (!RectTransformUtility.RectangleContainsScreenPoint(timeline_rt, rightPoint))
                     {
                         globalPostion.x = timeline_rt.position.x + timeline_rt.WorldRect().width / 2 - m_rt.WorldRect().width / 2;
                     }
