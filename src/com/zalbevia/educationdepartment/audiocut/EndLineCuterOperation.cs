@@ -48,11 +48,11 @@ namespace com.zalbevia.educationdepartment.audiocut
             PointerEventData eventData = data as PointerEventData;
             // Converts the pointer to the tool module's local space so the marker's localPosition
             // can be set directly.
-            Vector2 worldPoint = PositionTransUtils.UIPointerToCavansPosition(eventData.position, toolModule.GetComponent<RectTransform>(), self.canvas.worldCamera);
-            if (RectTransformUtility.RectangleContainsScreenPoint(toolModule.audioWaveImg.rectTransform, eventData.position) && toolModule.isBehindStart(worldPoint.x))
+            Vector2 localPoint = PositionTransUtils.UIPointerToCavansPosition(eventData.position, toolModule.GetComponent<RectTransform>(), self.canvas.worldCamera);
+            if (RectTransformUtility.RectangleContainsScreenPoint(toolModule.audioWaveImg.rectTransform, eventData.position) && toolModule.isBehindStart(localPoint.x))
             {
                 Vector3 adjustPosition = self.rectTransform.localPosition;
-                adjustPosition.x = worldPoint.x;
+                adjustPosition.x = localPoint.x;
                 self.rectTransform.localPosition = adjustPosition;
             }
             // The label is refreshed even when the drag is rejected, so it keeps showing the
