@@ -80,39 +80,39 @@ namespace com.zalbevia.educationdepartment.audiocut
             // The item moves only when the pointer maps onto the timeline plane.
             if (RectTransformUtility.ScreenPointToWorldPointInRectangle(timelinerect, eventData.position, eventData.pressEventCamera, out mouseWorldPos))
             {
-                Vector3 temp = this.rectTransform.transform.position;
+                Vector3 position = this.rectTransform.transform.position;
                 // The clamp below works on the item's left edge; the pivot is at its centre.
-                temp.x = mouseWorldPos.x + m_offset.x - PositionTransUtils.WorldRect(this.rectTransform).width / 2;
+                position.x = mouseWorldPos.x + m_offset.x - PositionTransUtils.WorldRect(this.rectTransform).width / 2;
               
-                Vector3 temp2 = temp;
+                Vector3 edge = position;
                 //左界超出
                 float width = PositionTransUtils.WorldRect(timelinerect).width;
                 // Clamps the item so it stays within the timeline's left and right edges.
-                if (timelinerect.position.x - width / 2 > temp2.x)
+                if (timelinerect.position.x - width / 2 > edge.x)
                 {
-                    temp.x = timelinerect.position.x - PositionTransUtils.WorldRect(timelinerect).width / 2;
+                    position.x = timelinerect.position.x - PositionTransUtils.WorldRect(timelinerect).width / 2;
                 }
                 else
                 {
                     //右界超出
-                    temp2 = temp;
-                    temp2.x = temp2.x + PositionTransUtils.WorldRect(this.rectTransform).width;
+                    edge = position;
+                    edge.x = edge.x + PositionTransUtils.WorldRect(this.rectTransform).width;
 
-                    if (timelinerect.position.x + width / 2 < temp2.x)
+                    if (timelinerect.position.x + width / 2 < edge.x)
                     {
-                        temp.x = timelinerect.position.x + PositionTransUtils.WorldRect(timelinerect).width / 2 - PositionTransUtils.WorldRect(this.rectTransform).width;
+                        position.x = timelinerect.position.x + PositionTransUtils.WorldRect(timelinerect).width / 2 - PositionTransUtils.WorldRect(this.rectTransform).width;
                     }
                 }
-                temp.x += PositionTransUtils.WorldRect(this.rectTransform).width / 2;
-                this.transform.position = temp;
+                position.x += PositionTransUtils.WorldRect(this.rectTransform).width / 2;
+                this.transform.position = position;
 
 
-                Vector3 temp3 = temp;
+                Vector3 checkedPosition = position;
                 // The result of the last drag frame decides what happens on release.
-                isInvaild = FlightTimelineMatchModule.Instance.CheckInvaild(rectTransform, ref temp3, this) ;
-                if (temp3 != temp)
+                isInvaild = FlightTimelineMatchModule.Instance.CheckInvaild(rectTransform, ref checkedPosition, this) ;
+                if (checkedPosition != position)
                 {
-                    this.transform.position = temp3;
+                    this.transform.position = checkedPosition;
                 }
             }
         }
