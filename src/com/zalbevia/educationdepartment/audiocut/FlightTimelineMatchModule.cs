@@ -422,16 +422,14 @@ namespace com.zalbevia.educationdepartment.audiocut
         {
             if (ar.Overlaps(br))
             {
-                float xx;
                 if (ar.x > br.x)
                 {
-                    xx = br.x + br.width - ar.x;
+                    dis = br.x + br.width - ar.x;
                 }
                 else
                 {
-                    xx = br.x -(ar.x + ar.width);
+                    dis = br.x -(ar.x + ar.width);
                 }
-                dis = xx;
                 return true;
             }
             else
