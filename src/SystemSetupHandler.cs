@@ -281,37 +281,37 @@ public class SystemSetupHandler : MonoBehaviour
             IniFileHandler.SaveIniFile();
         });
 
-        BoldSizeSlider.onValueChanged.AddListener(delegate (float find)
+        BoldSizeSlider.onValueChanged.AddListener(delegate (float value)
         {
             iniFile["Sphere"]["BoldSize"].FloatValue = BoldSizeSlider.value;
             IniFileHandler.SaveIniFile();
         });
 
-        HaloScaleSlider.onValueChanged.AddListener(delegate (float find)
+        HaloScaleSlider.onValueChanged.AddListener(delegate (float value)
         {
             iniFile["Sphere"]["HaloScale"].FloatValue = HaloScaleSlider.value;
             IniFileHandler.SaveIniFile();
         });
 
-        ColorScaleSlider.onValueChanged.AddListener(delegate (float find)
+        ColorScaleSlider.onValueChanged.AddListener(delegate (float value)
         {
             iniFile["Sphere"]["ColorScale"].FloatValue = ColorScaleSlider.value;
             IniFileHandler.SaveIniFile();
         });
 
-        PointLightSlider.onValueChanged.AddListener(delegate (float find)
+        PointLightSlider.onValueChanged.AddListener(delegate (float value)
         {
             iniFile["Sphere"]["PointLight"].FloatValue = PointLightSlider.value;
             IniFileHandler.SaveIniFile();
         });
 
-        BrightnessSlider.onValueChanged.AddListener(delegate (float find)
+        BrightnessSlider.onValueChanged.AddListener(delegate (float value)
         {
             iniFile["Sphere"]["Brightness"].FloatValue = BrightnessSlider.value;
             IniFileHandler.SaveIniFile();
         });
 
-        CollisionDistInputField.onEndEdit.AddListener(delegate (string find)
+        CollisionDistInputField.onEndEdit.AddListener(delegate (string value)
         {
             float dist;
             if (float.TryParse(CollisionDistInputField.text, out dist))
@@ -322,7 +322,7 @@ public class SystemSetupHandler : MonoBehaviour
         });
 
 
-        LanguageSelectDropdown.onValueChanged.AddListener(delegate (int find)
+        LanguageSelectDropdown.onValueChanged.AddListener(delegate (int value)
         {
             iniFile["Options"]["LanguageSelect"].IntValue = LanguageSelectDropdown.value;
             IniFileHandler.SaveIniFile();
