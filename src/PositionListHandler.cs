@@ -42,11 +42,11 @@ public class PositionListHandler : MonoBehaviour
         BtnArr = PosScrollList.transform.GetComponentsInChildren<Button>(true);
         for (int i = 0; i < BtnArr.Length; i++)
         {
-            Transform TARGET = BtnArr[i].transform;
+            Transform target = BtnArr[i].transform;
 
             BtnArr[i].onClick.AddListener(delegate ()
             {
-                HandlerNotification(TARGET);
+                HandlerNotification(target);
 
             });
         }
