@@ -113,7 +113,7 @@ public class LanguageManager : MonoBehaviour
     /// <summary>
     ///Get the text of the corresponding key value
     /// </summary>
-    public string SetfabsText(string target)
+    public string GetText(string target)
     {
         string value;
         if (dict.TryGetValue(target, out value))

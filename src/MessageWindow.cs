@@ -26,8 +26,8 @@ public class MessageWindow : MonoBehaviour
     void ShowMessage(string titleKey, string contentKey)
     {
         DialogManager dialog = Instantiate(dialogPrefab, transform).GetComponent<DialogManager>();
-        dialog.Title(LanguageManager.Instance.SetfabsText(titleKey));
-        dialog.Content(LanguageManager.Instance.SetfabsText(contentKey));
+        dialog.Title(LanguageManager.Instance.GetText(titleKey));
+        dialog.Content(LanguageManager.Instance.GetText(contentKey));
         dialog.Show();
     }
 }

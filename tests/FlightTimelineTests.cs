@@ -103,7 +103,7 @@ namespace Fylo.Tests
             Assert.False(Place(700));
             var dialog = LastDialog();
             Assert.True(dialog.gameObject.activeSelf);
-            Assert.Equal(LanguageManager.Instance.SetfabsText("InvalidTitle"), dialog.TitleText.text);
+            Assert.Equal(LanguageManager.Instance.GetText("InvalidTitle"), dialog.TitleText.text);
             Assert.NotEqual("", dialog.TitleText.text);
         }
 
@@ -194,7 +194,7 @@ namespace Fylo.Tests
             Button("SaveButton").onClick.Invoke();
             Assert.True(Scene.Until(() => Directory.GetFiles(Scene.Dir + "/audio", "20*.wav").Length > 0));
             var dialog = LastDialog();
-            Assert.Equal(LanguageManager.Instance.SetfabsText("SaveSuccessContent"), dialog.ContentText.text);
+            Assert.Equal(LanguageManager.Instance.GetText("SaveSuccessContent"), dialog.ContentText.text);
             Scene.Frames(1);
             dialog.YesButton.onClick.Invoke();
             Assert.False(dialog.gameObject.activeSelf);
