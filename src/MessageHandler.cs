@@ -151,7 +151,7 @@ public class MessageHandler : MonoBehaviour
             case ParseState.GOT_LEN:
                 if (pos == payload.Length)
                 {
-                    Array.Resize(ref payload, (int)Math.Min((long)msgLen, payload.Length * 2L));
+                    Array.Resize(ref payload, (int)Math.Min(msgLen, payload.Length * 2L));
                 }
                 payload[pos++] = b;
                 if (pos == msgLen)
