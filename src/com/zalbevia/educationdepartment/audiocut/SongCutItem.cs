@@ -38,10 +38,10 @@ namespace com.zalbevia.educationdepartment.audiocut
             m_timeline_image = timeline_image;
             image.texture = texture2D;
             //计算minx
-            RectTransform rectTransform = m_timeline_image.rectTransform;
+            RectTransform timelinerect = m_timeline_image.rectTransform;
             // World x of the timeline's left edge, assuming a centred pivot; StartTime is measured
             // from here.
-            minx = rectTransform.position.x - PositionTransUtils.WorldRect(rectTransform).width / 2; 
+            minx = timelinerect.position.x - PositionTransUtils.WorldRect(timelinerect).width / 2; 
 
             Vector2 vector2 = this.rectTransform.sizeDelta;
             vector2.x = m_timeline_image.rectTransform.rect.width * time / m_flight_total_time;
