@@ -484,16 +484,16 @@ namespace com.zalbevia.educationdepartment.audiocut
                 return false;
             }
 
-            WaveStream sampleProvider = null;
+            WaveStream pcmStream = null;
             try
             {
                 // The output format comes from the first item before sorting. Every cut file must
                 // share it, because raw PCM bytes are appended without resampling.
-                sampleProvider = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songlist[0].song_fliePath));
+                pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songlist[0].song_fliePath));
 
-                int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
-                int blockAlign = sampleProvider.WaveFormat.BlockAlign;
-                using (WaveFileWriter waveFileWriter = new WaveFileWriter(outputfullName, sampleProvider.WaveFormat))
+                int averageBytesPerSecond = pcmStream.WaveFormat.AverageBytesPerSecond;
+                int blockAlign = pcmStream.WaveFormat.BlockAlign;
+                using (WaveFileWriter waveFileWriter = new WaveFileWriter(outputfullName, pcmStream.WaveFormat))
                 {
                     songlist.Sort();
                     float nowTime = 0;
@@ -511,11 +511,11 @@ namespace com.zalbevia.educationdepartment.audiocut
                         nowTime = songCut.StartTime;
 
                         //歌曲
-                        sampleProvider.Dispose();
-                        sampleProvider = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
-                        byte[] buffer2 = new byte[sampleProvider.Length];
-                        sampleProvider.Position = 0;//对流当前位置赋值
-                        sampleProvider.Read(buffer2, 0, buffer2.Length);
+                        pcmStream.Dispose();
+                        pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
+                        byte[] buffer2 = new byte[pcmStream.Length];
+                        pcmStream.Position = 0;//对流当前位置赋值
+                        pcmStream.Read(buffer2, 0, buffer2.Length);
                         waveFileWriter.Write(buffer2, 0, buffer2.Length);
                         // Advances by EndTime, i.e. StartTime plus the cut length, not by the
                         // bytes actually written.
@@ -550,7 +550,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             }
             finally
             {
-                sampleProvider?.Dispose();
+                pcmStream?.Dispose();
             }
         }
 
@@ -562,15 +562,15 @@ namespace com.zalbevia.educationdepartment.audiocut
                 return false;
             }
 
-            WaveFileReader sampleProvider = null;
+            WaveFileReader firstReader = null;
             try
             {
                 // The encoder input format is read from the first item's file unconverted, while each
                 // clip is converted to PCM before writing.
-                sampleProvider = new WaveFileReader(songlist[0].song_fliePath);
-                int averageBytesPerSecond = sampleProvider.WaveFormat.AverageBytesPerSecond;
-                int blockAlign = sampleProvider.WaveFormat.BlockAlign;
-                using (var writer = new LameMP3FileWriter(outputfullName, sampleProvider.WaveFormat, LAMEPreset.ABR_128))
+                firstReader = new WaveFileReader(songlist[0].song_fliePath);
+                int averageBytesPerSecond = firstReader.WaveFormat.AverageBytesPerSecond;
+                int blockAlign = firstReader.WaveFormat.BlockAlign;
+                using (var writer = new LameMP3FileWriter(outputfullName, firstReader.WaveFormat, LAMEPreset.ABR_128))
                 {
                     songlist.Sort();
                     float nowTime = 0;
@@ -618,7 +618,7 @@ namespace com.zalbevia.educationdepartment.audiocut
             }
             finally
             {
-                sampleProvider?.Dispose();
+                firstReader?.Dispose();
             }
         }
 
