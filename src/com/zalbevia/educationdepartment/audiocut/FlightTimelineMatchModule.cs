@@ -513,10 +513,10 @@ namespace com.zalbevia.educationdepartment.audiocut
                         //歌曲
                         pcmStream.Dispose();
                         pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
-                        byte[] buffer2 = new byte[pcmStream.Length];
+                        byte[] songBytes = new byte[pcmStream.Length];
                         pcmStream.Position = 0;//对流当前位置赋值
-                        pcmStream.Read(buffer2, 0, buffer2.Length);
-                        waveFileWriter.Write(buffer2, 0, buffer2.Length);
+                        pcmStream.Read(songBytes, 0, songBytes.Length);
+                        waveFileWriter.Write(songBytes, 0, songBytes.Length);
                         // Advances by EndTime, i.e. StartTime plus the cut length, not by the
                         // bytes actually written.
                         nowTime = songCut.EndTime;
@@ -587,10 +587,10 @@ namespace com.zalbevia.educationdepartment.audiocut
 
                         //歌曲
                         using var pcmStream = WaveFormatConversionStream.CreatePcmStream(new WaveFileReader(songCut.song_fliePath));
-                        byte[] buffer2 = new byte[pcmStream.Length];
+                        byte[] songBytes = new byte[pcmStream.Length];
                         pcmStream.Position = 0;//对流当前位置赋值
-                        pcmStream.Read(buffer2, 0, buffer2.Length);
-                        writer.Write(buffer2, 0, buffer2.Length);
+                        pcmStream.Read(songBytes, 0, songBytes.Length);
+                        writer.Write(songBytes, 0, songBytes.Length);
                         nowTime = songCut.EndTime;
                         if (totalTime < nowTime)
                         {
